@@ -240,8 +240,7 @@ namespace WindowsFormsApplication1
             double count = 0;
             foreach (double a in gakushu)
             {
-                double nowNum = (double)a;
-                sum += nowNum;
+                sum += a;
 
                 count++;
             }
