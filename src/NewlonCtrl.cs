@@ -63,8 +63,8 @@ namespace WindowsFormsApplication1
                         int agoLen = kaisouSosi[kei - 1];
                         for (int cou2 = 0; cou2 < agoLen; cou2++)
                         {
-                            string nextName = kei.ToString() + "-" + (cou2 + 1).ToString();
-                            agos.Add(nextName);
+                            string agoName = kei.ToString() + "-" + (cou2 + 1).ToString();
+                            agos.Add(agoName);
                         }
                     }
 
@@ -123,8 +123,8 @@ namespace WindowsFormsApplication1
                         List<List<double>> listAgoWeight = setNewlonModels[kei - 1];
                         for (int cou2 = 0; cou2 < listAgoWeight.Count; cou2++)
                         {
-                            string nextName = kei.ToString() + "-" + (cou2 + 1).ToString();
-                            agos.Add(nextName);
+                            string agoName = kei.ToString() + "-" + (cou2 + 1).ToString();
+                            agos.Add(agoName);
                         }
                     }
 
@@ -155,8 +155,8 @@ namespace WindowsFormsApplication1
                     List<List<double>> listAgoWeight = setNewlonModels[setNewlonModels.Count - 1];
                     for (int cou2 = 0; cou2 < listAgoWeight.Count; cou2++)
                     {
-                        string nextName = setNewlonModels.Count.ToString() + "-" + (cou2 + 1).ToString();
-                        agos.Add(nextName);
+                        string agoName = setNewlonModels.Count.ToString() + "-" + (cou2 + 1).ToString();
+                        agos.Add(agoName);
                     }
                 }
 
